@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
+using RemoteClasses;
+using System.Diagnostics;
+
+
+namespace TabletProject
+{
+    class StrokePlaybackSaver
+    {
+        private Dictionary<int, Dictionary<int, StrokeInfo>> strokes;
+        private string fileName;
+        public StrokePlaybackSaver(string fn, Dictionary<int, Dictionary<int, StrokeInfo>> str) 
+        {
+            strokes = str;
+            fileName = fn;
+        }
+
+        public int CheckStrAmt()
+        {
+            int temp = 0;
+            if (strokes != null)
+            {
+                foreach (Dictionary<int, StrokeInfo> dict in strokes.Values)
+                {
+                    foreach (StrokeInfo s in dict.Values)
+                    {
+                        temp++;
+                    }
+                }
+            }
+            Debug.WriteLine("There are " + temp + " strokes.");
+            return temp;
+        }
+        public void Serialize()
+        {
+            FileStream filestream = new FileStream(fileName, FileMode.Create);
+            BinaryFormatter bf = new BinaryFormatter();
+            try
+            {
+                bf.Serialize(filestream, strokes);
+            }
+            catch (SerializationException e)
+            {
+                Console.WriteLine("Failed to serialize. Reason: " + e.Message);
+                throw;
+            }
+            finally
+            {
+                filestream.Close();
+            }
+        }
+
+        public Dictionary<int, Dictionary<int, StrokeInfo>> Deserialize()
+        {
+            Dictionary<int, Dictionary<int, StrokeInfo>> sf;
+            FileStream filestream = new FileStream(fileName, FileMode.Open);
+            try
+            {
+                BinaryFormatter bf = new BinaryFormatter();
+                sf = (Dictionary<int, Dictionary<int, StrokeInfo>>)bf.Deserialize(filestream);
+                
+            }           
+            catch (SerializationException e)
+            {
+                Console.WriteLine("Failed to deserialize. Reason: " + e.Message);
+                throw;
+            }
+            finally
+            {
+                filestream.Close();
+            }
+            CheckStrAmt();
+            strokes = sf;
+            return sf;
+        }
+      }
+}

@@ -1,0 +1,8 @@
+namespace TabletProject
+{
+    //Different ways we can save. 
+    public enum SupportedTypes
+    {
+        ERR, JPG, STR, SPF
+    }
+}
