@@ -10,6 +10,7 @@ namespace Tests
         [InlineData("drawing.jpg", SupportedTypes.JPG)]
         [InlineData("drawing.str", SupportedTypes.STR)]
         [InlineData("session.spf", SupportedTypes.SPF)]
+        [InlineData("PHOTO.JPG", SupportedTypes.JPG)]
         [InlineData("notes.txt", SupportedTypes.ERR)]
         [InlineData("drawing", SupportedTypes.ERR)]
         public void GetTypeChoosesTheFormatByExtension(string fileName, SupportedTypes expected)

@@ -9,11 +9,11 @@ namespace TabletProject
         private static String SPF_EXTENSION = ".spf";
 
          /// <summary>
-         /// Matching is case-sensitive, so ".JPG" returns ERR.
+         /// Matching ignores case, so ".JPG" returns JPG.
          /// </summary>
          public static SupportedTypes getType(String filename)
         {
-            String ext = getExtension(filename);
+            String ext = getExtension(filename).ToLowerInvariant();
 
             if (ext.Equals(JPG_EXTENSION))
                 return SupportedTypes.JPG;
