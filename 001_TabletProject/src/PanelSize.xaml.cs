@@ -84,8 +84,7 @@ namespace TabletProject
      
                     penSize = penSize + distance;
                
-                    // Range is 1..Width. Zero or less becomes 1, and Width is NaN until set, so
-                    // then the upper clamp never applies.
+                    // Range is 1..Width. Zero or less becomes 1.
                     if (penSize <= 0)
                     {
                         penSize = 1;
