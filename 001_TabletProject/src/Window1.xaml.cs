@@ -927,8 +927,9 @@ namespace TabletProject
             singleStrokes = new Dictionary<int, StrokeInfo>();
 
             int i = 0;
-            while (i < slider1.Maximum-1){
-                foreach (var user in strokes.Values){ // -1 for user
+            while (i < slider1.Maximum){
+                int first = i;
+                foreach (var user in strokes.Values){
                     foreach (var stroke in user.Values){
                        if (stroke.Id == i){
                             if (singleStrokes.ContainsKey(stroke.Id)) {
@@ -941,7 +942,8 @@ namespace TabletProject
                             break;
                     }
                 }
-                ++i; // ++ of while loop
+                if (i == first) // no user holds this id
+                    ++i;
             }
 
 
