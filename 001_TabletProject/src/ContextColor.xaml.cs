@@ -113,7 +113,7 @@ namespace TabletProject
             //Adjusting the brightness & saturation
             for (int a = 0; a < num; a++)
                 for (double b = 0; b <= 1; b += .01)
-                    colorMatrix[a, (int)(b * 100)] =
+                    colorMatrix[a, (int)Math.Round(b * 100)] =
                         Functions.SetSaturation(HueRainbow[a], 1 - b);
 
             UpdateBrightness();
@@ -129,7 +129,7 @@ namespace TabletProject
         {
             // Same index mapping as above, with colors sized resB (100): x = 0.5 gives slot 50.
             for (double x = 0; x <= 1; x += .01)
-                colors[(int)(x * resB)] = Functions.SetBrightness(myColor, x);
+                colors[(int)Math.Round(x * resB)] = Functions.SetBrightness(myColor, x);
         }
         /*
          * Sets the handle to the currently used backend mainClass

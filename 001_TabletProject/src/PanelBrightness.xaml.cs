@@ -106,7 +106,7 @@ namespace TabletProject
         {
             //Adjusting the brightness & saturation
             for (double y = 0; y <= 1; y += .01)
-                colors[(int)(y * resB)] = Functions.SetBrightness(myColor, y);
+                colors[(int)System.Math.Round(y * resB)] = Functions.SetBrightness(myColor, y);
             InvalidateVisual();
         }
 

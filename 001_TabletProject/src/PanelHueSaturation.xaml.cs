@@ -64,11 +64,11 @@ namespace TabletProject
 
             for (int a = 0; a < num; a++)
             {
-                // Column index is b times 100 truncated, so b from 0.0 to 0.99 fills columns 0 to
-                // 99; accumulated error can make two steps share a column.
+                // Column index is b times 100 rounded, so b from 0.0 to 0.99 fills each of the
+                // columns 0 to 99 despite accumulated error.
                 for (double b = 0.0; b <= 1.00; b += 0.01)
                 {
-                    colorMatrix[a, (int)(b * 100.0)] = Functions.SetSaturation(HueRainbow[a], 1.0 - b);
+                    colorMatrix[a, (int)System.Math.Round(b * 100.0)] = Functions.SetSaturation(HueRainbow[a], 1.0 - b);
                 }
             }
             this.InvalidateVisual();
