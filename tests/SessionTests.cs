@@ -33,6 +33,8 @@ namespace Tests
                 Server server = (Server)Activator.GetObject(typeof(Server), "tcp://127.0.0.1:9997/Tablet_Server");
 
                 Assert.Equal(0, server.Login("server"));
+                // No lease: the session is never recycled while the host waits for guests.
+                Assert.Null(RemotingServices.GetLifetimeService(server));
 
                 List<string> seen = new List<string>();
                 Events events = new Events();

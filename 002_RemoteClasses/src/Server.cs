@@ -17,6 +17,11 @@ namespace RemoteClasses
         {
             Debug.WriteLine("Someone called the constructor");
         }
+        public override object InitializeLifetimeService()
+        {
+            //Returns null so that the session's lease never expires
+            return null;
+        }
         public Boolean Ping()
         {
             return true;
