@@ -55,7 +55,6 @@ namespace Tests
                 server.Close();
                 Assert.Equal(new[] { "login 1 guest", "logout 1 guest", "close" }, seen.ToArray());
 
-                events.RoutedClose -= onClose;
                 server.CloseMessage -= new Server.EventHandler(events.CloseHandler);
                 server.Close();
                 Assert.Equal(3, seen.Count);
