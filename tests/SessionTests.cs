@@ -14,7 +14,7 @@ namespace Tests
     public class SessionTests
     {
         // Hosts the Server and wires an Events object to it the way Window1's StartServerWork and
-        // RegisterRemoteEvents do, then follows a guest's login, logout and the host's close.
+        // RegisterRemoteEvents do, then follows a guest's login, logout, login again and the host's close.
         [Fact]
         public void LoginLogoutAndCloseReachTheEventsSubscriber()
         {
@@ -52,12 +52,14 @@ namespace Tests
                 Assert.Equal(-1, server.Login("guest"));
                 Assert.Equal(new[] { "server", "guest" }, server.GetAllClients().Select(c => c.Name).ToArray());
                 server.Logout(1);
+                // The name is free again once its user has logged out.
+                Assert.Equal(2, server.Login("guest"));
                 server.Close();
-                Assert.Equal(new[] { "login 1 guest", "logout 1 guest", "close" }, seen.ToArray());
+                Assert.Equal(new[] { "login 1 guest", "logout 1 guest", "login 2 guest", "close" }, seen.ToArray());
 
                 server.CloseMessage -= new Server.EventHandler(events.CloseHandler);
                 server.Close();
-                Assert.Equal(3, seen.Count);
+                Assert.Equal(4, seen.Count);
             }
             finally
             {

@@ -5,6 +5,7 @@ using System.Windows.Ink;
 using System.Security;
 using System.Security.Permissions;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace RemoteClasses
 {
@@ -66,9 +67,10 @@ namespace RemoteClasses
             remove { strokeErasedMessage -= value; }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Int32 Login(String name)
         {
-            Debug.WriteLine("Someone trying to log in: " + (nextClientID + 1) + " + name");
+            Debug.WriteLine("Someone trying to log in: " + nextClientID + " " + name);
             foreach (Client c in clients.Values)
             {
                 if (c.Name == name)
@@ -84,6 +86,7 @@ namespace RemoteClasses
             return client.ID;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Logout(Int32 id)
         {
             Debug.WriteLine("Someone trying to log out: " + id);
@@ -91,6 +94,8 @@ namespace RemoteClasses
             {
                 logoutMessage(clients[id].ID, clients[id].Name);
             }
+            // The name is free again; the client and its strokes stay for the others
+            clients[id].Name = null;
         }
 
         public void Close()
@@ -101,6 +106,7 @@ namespace RemoteClasses
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public StrokeInfo AddStroke(Int32 id, StrokeInfo strokeData)
         {
             StrokeInfo strokeInfo = strokeData;
@@ -115,6 +121,7 @@ namespace RemoteClasses
             return strokeData;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public StrokeInfo EraseStroke(Int32 id, Int32 strokeID)
         {
             StrokeInfo erasedStroke = clients[id].Strokes[strokeID];
@@ -136,6 +143,7 @@ namespace RemoteClasses
             return clients[id].Strokes;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public List<Client> GetAllClients()
         {
             return clients.Values.ToList();
