@@ -102,9 +102,9 @@ namespace TabletProject
         {
             //Adjusting the Hue
             int index = 0;
-            // Floating-point steps of 1/50 may stop at 49 or 50 passes. Index 50 would overrun
-            // HueRainbow, and a short run leaves the last hue at default black.
-            for (double hue = 0; hue <= 1; hue += 1.0 / num)
+            // The index bounds the loop, so it fills HueRainbow's num slots whatever the
+            // floating-point steps of 1/50 add up to.
+            for (double hue = 0; index < num; hue += 1.0 / num)
             {
                 HueRainbow[index] = Functions.SetHue(Colors.Red, hue);
                 index++;

@@ -42,12 +42,12 @@ namespace TabletProject
                 {
                     System.Diagnostics.Debug.WriteLine(openFileDialog.FileName.ToString());
                     SupportedTypes type = SupportedTypesExtract.getType(openFileDialog.FileName );
-                    // Only IOException is caught; other failures, such as a bad image or stroke
-                    // data, pass to the caller.
+                    // Any failure, such as a bad image or stroke data, is shown to the user.
                     if (SupportedTypes.JPG == type)
                         openImageFromFilename(openFileDialog.FileName ,i);
                     else if (SupportedTypes.STR == type)
-                        openStrokesFromStream(openFileDialog.OpenFile(), i);
+                        using (System.IO.Stream stream = openFileDialog.OpenFile())
+                            openStrokesFromStream(stream, i);
                     else if (SupportedTypes.SPF == type)
                     {
                         // The playback file is only handed to the saver here; the caller reads it
@@ -58,7 +58,7 @@ namespace TabletProject
                     else
                         throw new System.IO.IOException("Loading for selected type unsupported");
                 }
-                catch (System.IO.IOException e)
+                catch (Exception e)
                 {
                     MessageBox.Show("Error: Could not read file from disk. Original " + 
                         "error: " + e.Message);
@@ -87,7 +87,7 @@ namespace TabletProject
 
         private void openStrokesFromStream(System.IO.Stream s, InkCanvas i)
         {
-            // The stream is closed only on success; an exception in the loop leaves it open.
+            // The caller's using closes the stream when the loop throws.
             if (null != s)
             {
                 StrokeCollection collection = new StrokeCollection(s);

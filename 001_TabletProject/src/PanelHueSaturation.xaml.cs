@@ -54,9 +54,9 @@ namespace TabletProject
         {
             //Prepare Rainbow
             double hue = 0.0;
-            // The loop stops on the hue value, not on the index; with num 50 and floating-point
-            // steps of 0.02 it must never reach index 50.
-            for (int a = 0; hue <= 1.0; a++)
+            // The loop stops on the index, so it fills the num slots whatever the floating-point
+            // steps of 0.02 add up to.
+            for (int a = 0; a < num; a++)
             {
                 HueRainbow[a] = Functions.SetHue(Colors.Red, hue);
                 hue += 1.0 / num;
@@ -104,11 +104,15 @@ namespace TabletProject
             // With a width of 500, each column is 10 units wide, so x 123 maps to column 12.
             int x = (int)(p.X / (this.Width / num));
             int y = (int)(p.Y / (this.Height / resB));
-            // A click on the bottom edge gives y 100, which is clamped to the last row; x has no
-            // such clamp.
+            // A click on the bottom edge gives y 100, which is clamped to the last row; the right
+            // edge gives x 50, clamped to the last column.
             if (y > 99)
             {
                 y = 99;
+            }
+            if (x > num - 1)
+            {
+                x = num - 1;
             }
             
             c = colorMatrix[x, y];

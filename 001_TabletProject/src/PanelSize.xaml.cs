@@ -94,7 +94,10 @@ namespace TabletProject
                         penSize = Width;
                     }
                
+                    // SetPenSize keeps the whole size; the fraction stays for the next move.
+                    double size = penSize;
                     SetPenSize((int)penSize);
+                    penSize = size;
                 }
                 MMLOCK = false;
              }

@@ -34,7 +34,7 @@ namespace TabletProject
 
         private void showFileDialog(InkCanvas i,Dictionary<int, Dictionary<int, StrokeInfo>> strokes)
         {
-            Stream fs;
+            Stream fs = null;
             System.Windows.Forms.SaveFileDialog svd = new System.Windows.Forms.SaveFileDialog();
             svd.Filter = "jpg files (*.jpg)|*.jpg|stroke files (*.str)|*.str|stroke playback files (*.spf)|*.spf|All files (*.*)|*.*";
             svd.FilterIndex = 1;
@@ -63,8 +63,8 @@ namespace TabletProject
                         else
                             throw new IOException("Saving for selected type unsupported"); 
 
-                        // Skipped when an exception is thrown above, so the stream is then left
-                        // open.
+                        // Skipped when an exception is thrown above; the finally below then
+                        // closes the stream.
                         fs.Flush();
                         fs.Close();
                     }
@@ -72,6 +72,11 @@ namespace TabletProject
                 catch (Exception ex)
                 {
                     System.Windows.Forms.MessageBox.Show("Error: Could not write file to disk. Original error: " + ex.Message);
+                }
+                finally
+                {
+                    if (fs != null)
+                        fs.Close();
                 }
 
             }

@@ -61,6 +61,7 @@ namespace TabletProject
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new PlaybackBinder();
                 sf = (Dictionary<int, Dictionary<int, StrokeInfo>>)bf.Deserialize(filestream);
                 
             }           
@@ -73,9 +74,29 @@ namespace TabletProject
             {
                 filestream.Close();
             }
-            CheckStrAmt();
             strokes = sf;
+            CheckStrAmt();
             return sf;
+        }
+
+        /// <summary>
+        /// Lets the formatter build only the types that Serialize writes.
+        /// </summary>
+        private class PlaybackBinder : SerializationBinder
+        {
+            private static readonly Type[] allowed = {
+                typeof(Dictionary<int, Dictionary<int, StrokeInfo>>), typeof(KeyValuePair<int, Dictionary<int, StrokeInfo>>[]),
+                typeof(KeyValuePair<int, Dictionary<int, StrokeInfo>>), typeof(Dictionary<int, StrokeInfo>),
+                typeof(KeyValuePair<int, StrokeInfo>[]), typeof(KeyValuePair<int, StrokeInfo>),
+                typeof(StrokeInfo), EqualityComparer<int>.Default.GetType() };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (Array.IndexOf(allowed, type) < 0)
+                    throw new SerializationException("Not a stroke playback type: " + typeName);
+                return type;
+            }
         }
       }
 }

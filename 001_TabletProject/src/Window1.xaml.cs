@@ -221,7 +221,8 @@ namespace TabletProject
                 if (clientChannel == null) {
                     BinaryClientFormatterSinkProvider clientProv = new BinaryClientFormatterSinkProvider();
                     BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
-                    serverProv.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                    // The callbacks carry only ids, names and StrokeInfo, which Low admits
+                    serverProv.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                     IDictionary props = new Hashtable();
                     props["port"] = 0;
 
@@ -393,6 +394,14 @@ namespace TabletProject
         }
 
         private void FinishStartServer(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                MessageBox.Show("Could not start the session:\n" + e.Error);
+                return;
+            }
+
+            if (ID == -1)
+                return;
+
             Storyboard storyboard = (Storyboard)this.FindResource("SuccessfullConnect");
             storyboard.Begin(this);
 
@@ -599,7 +608,13 @@ namespace TabletProject
             }
             if (load != null) {
                 if (load.wasSPF) {
-                    StrokePlayback(load.getSaver());
+                    try {
+                        StrokePlayback(load.getSaver());
+                    }
+
+                    catch (Exception exc) {
+                        MessageBox.Show("Could not play back the file:\n" + exc.Message);
+                    }
                 }
             }
         }
@@ -1011,7 +1026,7 @@ namespace TabletProject
                     }   
                 }
                 
-                timeElapsed += 200; // timer tick increments           
+                timeElapsed += 100; // timer tick increments           
             
             }
             
