@@ -17,11 +17,11 @@ namespace RemoteClasses
             MemoryStream stream = new MemoryStream(ar);            
             StrokeCollection coll = new StrokeCollection(stream);
             stroke = coll[0];            
-            id = (Int32)info.GetInt32("ID");
-            clientID = (Int32)info.GetInt32("ClientID");
-            time = (DateTime)info.GetDateTime("Time");
-            erased = (Boolean)info.GetBoolean("Erased");
-            willBeErased = (Boolean)info.GetBoolean("WillBeErased");
+            id = info.GetInt32("ID");
+            clientID = info.GetInt32("ClientID");
+            time = info.GetDateTime("Time");
+            erased = info.GetBoolean("Erased");
+            willBeErased = info.GetBoolean("WillBeErased");
         }
 
         public StrokeInfo(Stroke stroke)

@@ -89,7 +89,7 @@ namespace TabletProject
                                             colorMatrix[y, resB - 1], 90);
                 // Each column is two slots wide (4 px when hsw is 100 and num is 50), so each one
                 // overlaps its neighbour by half.
-                Rect rect = new Rect((double)hsw / (double)num * y, bh, (double)hsw / (double)num * 2, hsh);
+                Rect rect = new Rect((double)hsw / num * y, bh, (double)hsw / num * 2, hsh);
                 drawingContext.DrawRectangle(
                 yBrush, new Pen(), rect);
             }
@@ -174,9 +174,9 @@ namespace TabletProject
             {
                 // Columns are found with hsh (100) where the grid is drawn with hsw; the two are
                 // equal here. Example: X = 37 gives 37 / 2 = column 18.
-                int x = (int)(point.X / ((double)hsh / (double)num));
+                int x = (int)(point.X / ((double)hsh / num));
                 // Example: Y = 70 gives (70 - 20) / 1 = saturation row 50.
-                int y = Math.Min((int)((point.Y - bh) / ((double)hsh / (double)resB)), 99);
+                int y = Math.Min((int)((point.Y - bh) / ((double)hsh / resB)), 99);
                 if (x >= num)
                     x = num - 1;
                 if (x < 0)
@@ -197,7 +197,7 @@ namespace TabletProject
             else if (point.Y < bh)
             {
                 // Example: X = 49 with bw 98 gives 49 / 0.98 = slot 50.
-                int x = Math.Min((int)(point.X / ((double)bw / (double)resB)), 99);
+                int x = Math.Min((int)(point.X / ((double)bw / resB)), 99);
                 if (x >= resB)
                     x = resB - 1;
                 if (x < 0)

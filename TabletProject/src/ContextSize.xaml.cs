@@ -38,13 +38,13 @@ namespace TabletProject
             this.parent = parent;
 
             //Shadow values 
-            shadowBrush = new SolidColorBrush(Color.FromArgb((byte)128,(byte)0,(byte)0,(byte)0));
+            shadowBrush = new SolidColorBrush(Color.FromArgb(128,0,0,0));
             
             //Creating the outer line, the focus. It focuses on the current size. 
             RadialGradientBrush linebrush = new RadialGradientBrush();
-            linebrush.GradientStops.Add(new GradientStop(Color.FromArgb((byte)255,(byte)0,(byte)0,(byte)0),0.8));
-            linebrush.GradientStops.Add(new GradientStop(Color.FromArgb((byte)64,(byte)0,(byte)0,(byte)0),1.0));
-            pen = new Pen(linebrush, (double)2.0);
+            linebrush.GradientStops.Add(new GradientStop(Color.FromArgb(255,0,0,0),0.8));
+            linebrush.GradientStops.Add(new GradientStop(Color.FromArgb(64,0,0,0),1.0));
+            pen = new Pen(linebrush, 2.0);
         }
 
 

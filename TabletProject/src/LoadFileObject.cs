@@ -40,7 +40,7 @@ namespace TabletProject
             {
                 try
                 {
-                    System.Diagnostics.Debug.WriteLine(openFileDialog.FileName.ToString());
+                    System.Diagnostics.Debug.WriteLine(openFileDialog.FileName);
                     SupportedTypes type = SupportedTypesExtract.getType(openFileDialog.FileName );
                     // Any failure, such as a bad image or stroke data, is shown to the user.
                     if (SupportedTypes.JPG == type)
@@ -74,7 +74,7 @@ namespace TabletProject
         private void openImageFromFilename(String s, InkCanvas i)
         {
             BitmapImage src = new BitmapImage(new Uri(s));
-            ImageBrush brush = new ImageBrush((ImageSource)src);
+            ImageBrush brush = new ImageBrush(src);
 
             // Background image style to repeat as tiles of its default size
             brush.TileMode = TileMode.Tile;

@@ -44,7 +44,7 @@ namespace TabletProject
             for (int a = 0; a < num - 2; a++)
             {
                 LinearGradientBrush myBrush = new LinearGradientBrush(colorMatrix[a, 0], colorMatrix[a, resB - 1], 90);
-                Rect rect = new Rect((this.Width / num) * a, 0, ((double)this.Width / num) * 2, this.Height);
+                Rect rect = new Rect((this.Width / num) * a, 0, (this.Width / num) * 2, this.Height);
                 drawingContext.DrawRectangle(myBrush, new Pen(), rect);
             }
 
