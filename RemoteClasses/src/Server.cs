@@ -109,8 +109,7 @@ namespace RemoteClasses
         [MethodImpl(MethodImplOptions.Synchronized)]
         public StrokeInfo AddStroke(Int32 id, StrokeInfo strokeData)
         {
-            StrokeInfo strokeInfo = strokeData;
-            strokeInfo.Id = nextID++;
+            strokeData.Id = nextID++;
             strokeData.Time = DateTime.Now;
             strokeData.ClientID = id;
             clients[id].AddStroke(strokeData);

@@ -52,7 +52,6 @@ namespace TabletProject
             HueRainbow = new Color[num];
             colorMatrix = new Color[num, resB];
             colors = new Color[resB];
-            bh = 20;
         }
         /*
          * Called when the context circle wishes to snap to

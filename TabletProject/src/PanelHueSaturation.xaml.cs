@@ -94,12 +94,6 @@ namespace TabletProject
 
         private void ChangeColor()
         {
-            Color c = new Color();
-            c.A = 0;
-            c.R = 0;
-            c.G = 0;
-            c.B = 0;
-
             Point p = Mouse.GetPosition(this);
             // With a width of 500, each column is 10 units wide, so x 123 maps to column 12.
             int x = (int)(p.X / (this.Width / num));
@@ -115,7 +109,7 @@ namespace TabletProject
                 x = num - 1;
             }
             
-            c = colorMatrix[x, y];
+            Color c = colorMatrix[x, y];
             myWindow.ChangeBrightness(c);
 
             // Ink takes the brightness-adjusted colour from the window, not the raw matrix colour.

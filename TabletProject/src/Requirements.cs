@@ -26,10 +26,7 @@ namespace TabletProject
                 string frameworkPath =
                     windir + "\\Microsoft.NET" + "\\Framework\\" + "v3.5";
 
-                bool exists =
-                    System.IO.Directory.Exists(frameworkPath);
-
-                return exists;
+                return System.IO.Directory.Exists(frameworkPath);
             }
         }
 

@@ -32,8 +32,7 @@ namespace TabletProject
             int index = filename.LastIndexOf('.');
             if (index < 0)
                 return String.Empty;
-            String s = filename.Substring(index);
-            return s; 
+            return filename.Substring(index);
         }
 
 

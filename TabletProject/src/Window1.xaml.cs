@@ -531,10 +531,8 @@ namespace TabletProject
 
             StrokeInfo sval = (StrokeInfo)e.Argument;
 
-            Stroke v;
             lock (strokes) {
-                v = strokes[sval.ClientID][sval.Id].Stroke;
-                e.Result = v;
+                e.Result = strokes[sval.ClientID][sval.Id].Stroke;
             }
 
         }
