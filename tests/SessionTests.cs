@@ -21,7 +21,7 @@ namespace Tests
             IDictionary props = new Hashtable();
             props["name"] = "Tablet_Server";
             props["priority"] = "100";
-            props["port"] = "9997";
+            props["port"] = 9997;
             BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
             serverProv.TypeFilterLevel = TypeFilterLevel.Full;
             TcpChannel serverChannel = new TcpChannel(props, null, serverProv);

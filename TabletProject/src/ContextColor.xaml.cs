@@ -84,7 +84,7 @@ namespace TabletProject
             for (int y = 0; y < num - 2; y++)
             {
                 LinearGradientBrush yBrush =
-                    new LinearGradientBrush(colorMatrix[y, 00],
+                    new LinearGradientBrush(colorMatrix[y, 0],
                                             colorMatrix[y, resB - 1], 90);
                 // Each column is two slots wide (4 px when hsw is 100 and num is 50), so each one
                 // overlaps its neighbour by half.
@@ -112,7 +112,7 @@ namespace TabletProject
             //Adjusting the brightness & saturation
             for (int a = 0; a < num; a++)
                 for (double b = 0; b <= 1; b += .01)
-                    colorMatrix[a, (int)Math.Round(b * 100)] =
+                    colorMatrix[a, (int)Math.Round(b * resB)] =
                         Functions.SetSaturation(HueRainbow[a], 1 - b);
 
             UpdateBrightness();
@@ -175,7 +175,7 @@ namespace TabletProject
                 // equal here. Example: X = 37 gives 37 / 2 = column 18.
                 int x = (int)(point.X / ((double)hsh / num));
                 // Example: Y = 70 gives (70 - 20) / 1 = saturation row 50.
-                int y = Math.Min((int)((point.Y - bh) / ((double)hsh / resB)), 99);
+                int y = Math.Min((int)((point.Y - bh) / ((double)hsh / resB)), resB - 1);
                 if (x >= num)
                     x = num - 1;
                 if (x < 0)
@@ -196,7 +196,7 @@ namespace TabletProject
             else if (point.Y < bh)
             {
                 // Example: X = 49 with bw 98 gives 49 / 0.98 = slot 50.
-                int x = Math.Min((int)(point.X / ((double)bw / resB)), 99);
+                int x = Math.Min((int)(point.X / ((double)bw / resB)), resB - 1);
                 if (x >= resB)
                     x = resB - 1;
                 if (x < 0)

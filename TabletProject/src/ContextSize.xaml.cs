@@ -22,7 +22,7 @@ namespace TabletProject
         //Default palette values 
         private Color color = Colors.Red;
         //Original circle's start and end position 
-        private double startRads = 0.39269908169872414;
+        private double startRads = Math.PI / 8;
         private double arcLength = 2 * Math.PI * 0.45;
 
         //Radius of the circle 

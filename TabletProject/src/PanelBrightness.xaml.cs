@@ -79,7 +79,7 @@ namespace TabletProject
                 Point point = Mouse.GetPosition(this);
                 // Example: Height 200 gives 2 px a step, so Y = 90 is step 45. Min caps at 99, but
                 // a Y above the control gives a negative index.
-                lastBrightness = System.Math.Min((int)(point.Y / (Height / resB)), 99);
+                lastBrightness = System.Math.Min((int)(point.Y / (Height / resB)), resB - 1);
                 Color c = colors[lastBrightness];          
                 myWindow.SetInkColor(c);
         }

@@ -68,7 +68,7 @@ namespace TabletProject
                 // columns 0 to 99 despite accumulated error.
                 for (double b = 0.0; b <= 1.00; b += 0.01)
                 {
-                    colorMatrix[a, (int)System.Math.Round(b * 100.0)] = Functions.SetSaturation(HueRainbow[a], 1.0 - b);
+                    colorMatrix[a, (int)System.Math.Round(b * resB)] = Functions.SetSaturation(HueRainbow[a], 1.0 - b);
                 }
             }
             this.InvalidateVisual();
@@ -100,9 +100,9 @@ namespace TabletProject
             int y = (int)(p.Y / (this.Height / resB));
             // A click on the bottom edge gives y 100, which is clamped to the last row; the right
             // edge gives x 50, clamped to the last column.
-            if (y > 99)
+            if (y > resB - 1)
             {
-                y = 99;
+                y = resB - 1;
             }
             if (x > num - 1)
             {

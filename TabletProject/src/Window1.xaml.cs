@@ -353,7 +353,7 @@ namespace TabletProject
                 IDictionary props = new Hashtable();
                 props["name"] = "Tablet_Server";
                 props["priority"] = "100";
-                props["port"] = "9997";
+                props["port"] = hostPort;
 
                 BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
                 serverProv.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
