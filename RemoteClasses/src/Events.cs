@@ -74,18 +74,18 @@ namespace RemoteClasses
         }
 
         public delegate void RoutedData2Handler(StrokeInfo val, StrokeInfo val2);
-        private RoutedData2Handler onRoutedErase2;
+        private RoutedData2Handler onRoutedErase;
         public event RoutedData2Handler RoutedStrokeErased
         {
-            add { onRoutedErase2 += value; }
-            remove { onRoutedErase2 -= value; }
+            add { onRoutedErase += value; }
+            remove { onRoutedErase -= value; }
         }
         [System.Runtime.Remoting.Messaging.OneWay]
         public void StrokeErasedHandler(StrokeInfo val, StrokeInfo val2)
         {
-            if (onRoutedErase2 != null)
+            if (onRoutedErase != null)
             {
-                onRoutedErase2(val, val2);
+                onRoutedErase(val, val2);
             }
         }
     }

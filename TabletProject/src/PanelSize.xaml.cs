@@ -14,7 +14,6 @@ namespace TabletProject
     /// </summary>
     public partial class PanelSize : UserControl 
     {
-        // Dragline Update Changes
         Point initialPos;
         double initialPenSize = 10;
         double penSize;
@@ -27,7 +26,7 @@ namespace TabletProject
         bool mouseDown = false;
         Window1 myWindow;
 
-        private bool MMLOCK = false;
+        private bool mouseMoveLock = false;
         
         public PanelSize()
         {
@@ -69,9 +68,9 @@ namespace TabletProject
         private void UserControl_MouseMove(object sender, MouseEventArgs e)
         {
             //Guard flag against re-entrant updates
-            if (!MMLOCK)
+            if (!mouseMoveLock)
             { 
-                MMLOCK = true;
+                mouseMoveLock = true;
                 if (mouseDown)
                 {
                     Point currentPos = Mouse.GetPosition(this);
@@ -99,7 +98,7 @@ namespace TabletProject
                     SetPenSize((int)penSize);
                     penSize = size;
                 }
-                MMLOCK = false;
+                mouseMoveLock = false;
              }
         }
 

@@ -21,19 +21,19 @@ namespace TabletProject
 
         public int CheckStrAmt()
         {
-            int temp = 0;
+            int count = 0;
             if (strokes != null)
             {
                 foreach (Dictionary<int, StrokeInfo> dict in strokes.Values)
                 {
                     foreach (StrokeInfo s in dict.Values)
                     {
-                        temp++;
+                        count++;
                     }
                 }
             }
-            Debug.WriteLine("There are " + temp + " strokes.");
-            return temp;
+            Debug.WriteLine("There are " + count + " strokes.");
+            return count;
         }
         public void Serialize()
         {

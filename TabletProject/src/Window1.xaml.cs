@@ -493,7 +493,7 @@ namespace TabletProject
                         inkCanvas.Strokes.Add(strokeAdding);
                     }
 
-                    strokes[val.ClientID].Add(val.Id, val); // so when the strokeOdded indes comes back from the server,
+                    strokes[val.ClientID].Add(val.Id, val); // so when the strokeAdded index comes back from the server,
                 } // it can ignore it
             }
 
@@ -892,12 +892,12 @@ namespace TabletProject
             ink.AddStrokes(strokes);
             ink.Analyze();
 
-            String temp = ink.GetRecognizedString();
+            String recognized = ink.GetRecognizedString();
 
-            if (maxLength != 0 && maxLength <= temp.Length)
-                return temp.Substring(0, maxLength);
+            if (maxLength != 0 && maxLength <= recognized.Length)
+                return recognized.Substring(0, maxLength);
             
-            return temp;
+            return recognized;
         }
 
 
