@@ -15,7 +15,7 @@ namespace TabletProject
         //keeps track of whatever the window that is being interacted with;
         Window1 window;
 
-        //known is whether or not the file is of type spf
+        //wasSPF is whether or not the file is of type spf
         public bool wasSPF;
         StrokePlaybackSaver s;
 
